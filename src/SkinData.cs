@@ -1,0 +1,38 @@
+using UnityEngine;
+
+public class SkinData
+{
+    private Sprite bgrSprite;
+    private Sprite blockSprite;
+
+    public bool isHaveBgrColor;
+
+    private static Sprite tileSpritePrefab;
+    private static Sprite tileSpriteBgrPrefab;
+
+    public SkinData(string blockNameVal)
+    {
+
+    }
+
+    public SkinData(string blockNameVal, string blockDayNameVal, string bgrNameVal, string bgrDayNameVal)
+    {
+
+    }
+
+    public Color GetBgrColor()
+    {
+        if (this.isHaveBgrColor)
+        {
+            if (ThemeModeController.IsDayMode())
+            {
+                return Utilities.hexToColor("#DADADA");
+            }
+            else
+            {
+                return Utilities.hexToColor("#444444");
+            }
+        }
+        return Color.white;
+    }
+}

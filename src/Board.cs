@@ -59,6 +59,7 @@ public class Board : MonoBehaviour
 			listLineVerFlag = new GameObject[matrixWidth];
 		}
 
+		listLineVerFlag = new GameObject[matrixWidth];
 		listLineHozFlag = new GameObject[matrixHeight];
 
 		Debug.Log("width height :"+Screen.width+" "+Screen.height);
@@ -203,7 +204,7 @@ public class Board : MonoBehaviour
 			
 			tile.transform.position = tileBgr.transform.position;
 
-			if (gameMode == GameController.GameMode.Color)
+			if (gameMode == GameController.GameMode.CanRotate)
 			{
 				tile.transform.rotation = Quaternion.Euler(Vector3.zero);
 			}
@@ -475,7 +476,7 @@ public class Board : MonoBehaviour
 					for (int j = 0; j < matrixFill.GetLength(1); j++)
 					{
 						//Color mode -> case matrix rotatable
-						if (GameController.gameMode == GameController.GameMode.Color)
+						if (GameController.gameMode == GameController.GameMode.CanRotate)
 						{
 							GameObject[,] blockMatrix = obj.GetComponent<Block>().matrix;
 
@@ -1015,7 +1016,7 @@ public class Board : MonoBehaviour
 
 	public void GameOverByBombExplode()
 	{
-		GameController.sharedGameController.GameOver(isBombBlockMatching:true);
+		GameController.sharedGameController.GameOver(bombExploded:true);
 	}
 
 	// Update is called once per frame

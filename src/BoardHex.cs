@@ -129,7 +129,7 @@ public class BoardHex : MonoBehaviour
         }
 
         highlightedTiles.Clear();
-		BlockRandomDataHex.RandomShapeColors ();
+		HexBlockRandomData.RandomShapeColors ();
         bombGenerateCount = 0;
     }
 
@@ -173,7 +173,7 @@ public class BoardHex : MonoBehaviour
         tile.name = "Tile Fill " + hex.q + " - " + hex.r + " - " + hex.s;
         GameObject tileBgr = Utilities.GetHexMatrixValue(hexMatrix, N, hex);
         tile.transform.position = tileBgr.transform.position;
-        if (gameMode == GameController.GameMode.Classic)
+        if (gameMode == GameController.GameMode.CanRotate)
             tile.transform.rotation = Quaternion.Euler(Vector3.zero);
 
         iTween.ScaleTo(tile, Vector3.one * tileScale, .2f);
@@ -339,7 +339,7 @@ public class BoardHex : MonoBehaviour
                     int s = -q - r;
                     Hex hexInBoardCenter = new Hex(q, r, s);
 
-                    int numOfRotate = GameControllerHex.gameMode == GameController.GameMode.Classic ? 5 : 0;
+                    int numOfRotate = GameControllerHex.gameMode == GameController.GameMode.CanRotate ? 5 : 0;
                     Hex[] blockPoints = blockHex.blockInfo.points;
                     for (int i = 0; i <= numOfRotate; i++)
                     {

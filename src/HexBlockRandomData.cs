@@ -5,6 +5,19 @@ public class HexBlockRandomData {
 	{
 	}
 
+    public static int[] colorOrder;
+
+    public static void RandomShapeColors()
+    {
+        colorOrder = new int[ThemeModeController.tileColors.Length];
+        for (int i = 0; i < colorOrder.Length; i++)
+        {
+            int j = Random.Range(0, i + 1);
+            colorOrder[i] = colorOrder[j];
+            colorOrder[j] = i;
+        }
+    }
+
     public static BlockInfo GetRandomBlockInfo(bool isSmall)
     {
         int rand = Random.Range(0, 6);

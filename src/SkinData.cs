@@ -12,12 +12,16 @@ public class SkinData
 
     public SkinData(string blockNameVal)
     {
-
+        blockSprite = Resources.Load<Sprite>(blockNameVal);
+        bgrSprite = blockSprite;
+        isHaveBgrColor = true;
     }
 
     public SkinData(string blockNameVal, string blockDayNameVal, string bgrNameVal, string bgrDayNameVal)
     {
-
+        bool isDayMode = ThemeModeController.IsDayMode();
+        blockSprite = Resources.Load<Sprite>(isDayMode ? blockDayNameVal : blockNameVal);
+        bgrSprite = Resources.Load<Sprite>(isDayMode ? bgrDayNameVal : bgrNameVal);
     }
 
     public Color GetBgrColor()

@@ -1,0 +1,6 @@
+public class TileData
+{
+    public int shapeColorName;
+    public int dotCount;
+    public int bombCount;
+}

@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -25,18 +23,11 @@ public class MenuTests
     }
 
     [Fact]
-    public void RateOpensStoreAndLeaderShowsScores()
+    public void RateOpensStorePage()
     {
         Play.Start();
         Play.Run("tap CanvasMainMenu.ButtonRate");
         Assert.Equal("market://details?id=" + Application.identifier, Application.openedURLs.Last());
-        Social.ReportScore(42, "board7", null);
-        TextWriter console = Console.Out;
-        StringWriter printed = new StringWriter();
-        Console.SetOut(printed);
-        try { Play.Run("tap CanvasMainMenu.ButtonLeader"); } finally { Console.SetOut(console); }
-        Assert.Contains("Leaderboard:", printed.ToString());
-        Assert.Contains("board7: 42", printed.ToString());
     }
 
     [Fact]

@@ -42,12 +42,6 @@ public class AudioManager : MonoBehaviour
 
     void Awake()
     {
-        if (instance && instance != this)
-        {
-            Destroy(gameObject);
-            return;
-        }
-
         instance = this;
         DontDestroyOnLoad(gameObject);
 

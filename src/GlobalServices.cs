@@ -14,13 +14,6 @@ public class GlobalServices : MonoBehaviour
 
     void Awake()
     {
-        // the main menu scene is loaded again: keep the first one
-        if (shareInstance && shareInstance != this)
-        {
-            Destroy(gameObject);
-            return;
-        }
-
         shareInstance = this;
         DontDestroyOnLoad(gameObject);
     }

@@ -13,7 +13,6 @@ namespace UnityEngine
         public Vector3 localPosition { get; set; }
         public Vector3 localScale { get; set; } = Vector3.one;
         public Transform root { get { return (object)up == null ? this : up.root; } }
-        public int childCount { get { return children.Count; } }
         float worldAngle { get { return (object)up == null ? angle : up.worldAngle + angle; } }
         public Vector3 lossyScale { get { return (object)up == null ? localScale : Vector3.Scale(up.lossyScale, localScale); } }
 
@@ -45,12 +44,6 @@ namespace UnityEngine
         {
             get { return rotation.eulerAngles; }
             set { rotation = Quaternion.Euler(value); }
-        }
-
-        public Vector3 localEulerAngles
-        {
-            get { return localRotation.eulerAngles; }
-            set { angle = value.z; }
         }
 
         public void SetParent(Transform p) { SetParent(p, true); }

@@ -161,7 +161,6 @@ namespace UnityEngine
         static HashSet<KeyCode> pendingKeys = new HashSet<KeyCode>(), keys = new HashSet<KeyCode>();
 
         public static Touch[] touches { get { return (Touch[])current.Clone(); } }
-        public static int touchCount { get { return current.Length; } }
         public static bool GetKeyDown(KeyCode key) { return keys.Contains(key); }
         public static void SetTouches(params Touch[] touches) { pending = touches; }
         public static void PressKey(KeyCode key) { pendingKeys.Add(key); }

@@ -323,7 +323,8 @@ public static class Host
         return "";
     }
 
-    // a button press: the method of the active component of that class (the latest one)
+    // a button press: the public method of the active component of that class (the latest one);
+    // the purchase's grant (BuyMagicHat) comes only from Purchaser, after the store pays
     static string Tap(string target, string arg)
     {
         string[] names = target.Split('.');
@@ -341,8 +342,8 @@ public static class Host
         MethodInfo method = null;
         for (Type t = type; method == null && t != null; t = t.BaseType)
         {
-            method = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                .FirstOrDefault(m => m.Name == names[1] && m.GetParameters().Length == (arg == null ? 0 : 1));
+            method = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly)
+                .FirstOrDefault(m => m.Name == names[1] && m.Name != "BuyMagicHat" && m.GetParameters().Length == (arg == null ? 0 : 1));
         }
         if (method == null)
         {
@@ -373,6 +374,10 @@ public static class Host
                 Frames(float.Parse(parts[1], CultureInfo.InvariantCulture));
                 return "";
             case "key":
+                if (parts[1] != "escape")
+                {
+                    return "unknown key: " + parts[1] + "\n";
+                }
                 Input.PressKey(KeyCode.Escape);
                 break;
             case "show":

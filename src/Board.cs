@@ -431,8 +431,11 @@ public class Board : MonoBehaviour
 				bombGenerateCount = 0;
 
 				GameObject obj = RandomOneFilledTile();
-				Tile tile = obj.GetComponent<Tile>();
-				tile.SetHaveBomb();
+				if (obj)
+				{
+					Tile tile = obj.GetComponent<Tile>();
+					tile.SetHaveBomb();
+				}
 			}
 		}
 		return points;
@@ -444,6 +447,19 @@ public class Board : MonoBehaviour
 		int randomIndexJ = 0;
 		
 		GameObject tmpTile = null;
+
+		// no filled tile without a bomb: no bomb this time
+		foreach (GameObject tileObj in matrixFill)
+		{
+			if (tileObj && !tileObj.GetComponent<Tile>().isHaveBomb)
+			{
+				tmpTile = tileObj;
+			}
+		}
+		if (tmpTile == null)
+		{
+			return null;
+		}
 		
 		do 
 		{

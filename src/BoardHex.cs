@@ -292,7 +292,10 @@ public class BoardHex : MonoBehaviour
 					bombGenerateCount = 0;
 
 					GameObject tileObj = RandomOneFilledTile();
-                    tileObj.GetComponent<TileHex>().SetHaveBomb();
+					if (tileObj)
+					{
+                        tileObj.GetComponent<TileHex>().SetHaveBomb();
+					}
 				}
             }
 		}
@@ -303,6 +306,19 @@ public class BoardHex : MonoBehaviour
     public GameObject RandomOneFilledTile()
     {
         GameObject rndTile = null;
+
+        // no filled tile without a bomb: no bomb this time
+        foreach (GameObject tileObj in hexMatrixFill)
+        {
+            if (tileObj && !tileObj.GetComponent<TileHex>().isHaveBomb)
+            {
+                rndTile = tileObj;
+            }
+        }
+        if (rndTile == null)
+        {
+            return null;
+        }
         do
         {
             int q = UnityEngine.Random.Range(-N, N + 1);

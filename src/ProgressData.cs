@@ -4,10 +4,20 @@ public static class ProgressData
 {
     private const string KEY_GAME_PROGRESS_1010 = "GameProgress1010";
 
+    // one save for each mode and board size; Double Cross is always 7x7
+    private static string KeyGameProgress1010()
+    {
+        if (GameController.gameMode == GameController.GameMode.DoubleCross)
+        {
+            return KEY_GAME_PROGRESS_1010 + GameController.gameMode;
+        }
+        return KEY_GAME_PROGRESS_1010 + GameController.gameMode + Board.matrixWidth;
+    }
+
     // text: points;bombGenerateCount;matrix;block0;block1;block2
     public static GameProgress1010 GetGameProgress1010()
     {
-        string text = PlayerPrefs.GetString(KEY_GAME_PROGRESS_1010);
+        string text = PlayerPrefs.GetString(KeyGameProgress1010());
         if (string.IsNullOrEmpty(text))
         {
             return null;
@@ -42,7 +52,7 @@ public static class ProgressData
             }
         }
 
-        PlayerPrefs.SetString(KEY_GAME_PROGRESS_1010, text);
+        PlayerPrefs.SetString(KeyGameProgress1010(), text);
     }
 
     // cols,rows,cell,cell,... (cell: shape:dots:bombs, empty when no tile)
@@ -128,7 +138,7 @@ public static class ProgressData
     // text: points;bombGenerateCount;matrix;colorOrder;block0;block1;block2 (block: N,shapeIndex,q,r,q,r,...; empty slot: empty)
     public static GameProgressHex GetGameProgressHex()
     {
-        string text = PlayerPrefs.GetString("GameProgressHex");
+        string text = PlayerPrefs.GetString("GameProgressHex" + GameControllerHex.gameMode);
         if (string.IsNullOrEmpty(text))
         {
             return null;
@@ -188,6 +198,6 @@ public static class ProgressData
             }
         }
 
-        PlayerPrefs.SetString("GameProgressHex", text);
+        PlayerPrefs.SetString("GameProgressHex" + GameControllerHex.gameMode, text);
     }
 }

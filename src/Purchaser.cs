@@ -20,10 +20,6 @@ public class Purchaser : MonoBehaviour
         {
             GameControllerHex.sharedGameController.BuyMagicHat();
         }
-        else
-        {
-            GameData.GetSharedGamedata().numMagicHat += 3;
-        }
 
         GPG_CloudSaveSystem.Instance.SaveToCloud();
     }

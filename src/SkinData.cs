@@ -24,6 +24,16 @@ public class SkinData
         bgrSprite = Resources.Load<Sprite>(isDayMode ? bgrDayNameVal : bgrNameVal);
     }
 
+    public Sprite GetBlockSprite()
+    {
+        return blockSprite;
+    }
+
+    public Sprite GetBgrSprite()
+    {
+        return bgrSprite;
+    }
+
     public Color GetBgrColor()
     {
         if (this.isHaveBgrColor)

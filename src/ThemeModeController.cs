@@ -106,8 +106,13 @@ public static class ThemeModeController
 
     public static GameObject GetTileObject(GameObject tile, int shapeIndex)
     {
+        if (currentSkin == null)
+        {
+            InitCurrentSkin();
+        }
+
         SpriteRenderer spriteRenderer = tile.GetComponent<SpriteRenderer>();
-        spriteRenderer.sprite = Resources.Load<Sprite>(SpriteName(false));
+        spriteRenderer.sprite = currentSkin.GetBlockSprite();
         spriteRenderer.color = tileColors[shapeIndex % tileColors.Length];
 
         return tile;
@@ -121,21 +126,9 @@ public static class ThemeModeController
         }
 
         SpriteRenderer spriteRenderer = tile.GetComponent<SpriteRenderer>();
-        spriteRenderer.sprite = Resources.Load<Sprite>(SpriteName(true));
+        spriteRenderer.sprite = currentSkin.GetBgrSprite();
         spriteRenderer.color = currentSkin.GetBgrColor();
 
         return tile;
-    }
-
-    private static string SpriteName(bool isBgr)
-    {
-        string[] names = skinNames[CurrentSkinIndex()];
-
-        if (names.Length == 1)
-        {
-            return names[0];
-        }
-
-        return names[(isBgr ? 2 : 0) + (IsDayMode() ? 1 : 0)];
     }
 }

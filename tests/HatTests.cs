@@ -71,7 +71,7 @@ public class HatTests
     public void Each1000PointsFliesOneHatIn()
     {
         Play.Start();
-        Play.SaveSquareGame(995, new[] { "3333333.", "", "", "", "", "", "", "" }.Select(r => r.PadRight(8, '.')).ToArray(), "0", "0", "0");
+        Play.SaveSquareGame("Classic", 995, new[] { "3333333.", "", "", "", "", "", "", "" }.Select(r => r.PadRight(8, '.')).ToArray(), "0", "0", "0");
         GameProgressHex p = new GameProgressHex { pointsScored = 995, matrix = new TileData[9, 9], colorOrder = new int[ThemeModeController.tileColors.Length],
             blockList = new BlockInfo[] { new BlockOne(), new BlockOne(), new BlockOne() } };
         for (int q = 0; q < 8; q++) p.matrix[q, 4] = new TileData();
@@ -98,6 +98,8 @@ public class HatTests
         Assert.Contains("Purchase magic_hats_3: not paid", log);
         Assert.Contains("Purchase remove_ads: not paid", log);
         Assert.Equal(("0", true), (Hats, D.isAdmobEnable));
+        Play.Run("tap GameController.BuyMagicHat", "tap GameController.DidRunAnimationAddMagicHat");
+        Assert.Equal(("0", 0), (Hats, PlayerPrefs.GetInt("numMagicHat")));
         D.isAdmobEnable = false;
         Assert.Contains("canvas CanvasDidRemoveAds", Play.Run("tap CanvasBuyMagicHat.ButtonNoAds", "show"));
         Assert.Contains("TextPage: 1/2", Play.Run("tap CanvasBuyMagicHat.ButtonQuestion", "show"));
@@ -137,7 +139,7 @@ public class HatTests
             Play.Start();
             D.isAdmobEnable = ads;
             string f = "33333333";
-            Play.SaveSquareGame(0, new[] { ".3333333", f, "33.33333", f, f, f, f, f }, "0", "000/000/000", "000/000/000");
+            Play.SaveSquareGame("Classic", 0, new[] { ".3333333", f, "33.33333", f, f, f, f, f }, "0", "000/000/000", "000/000/000");
             Open(Games[0]);
             Play.Run("drag 0 0 0");
             Assert.Equal(ads ? 1 : 0, GoogleMobileAdsDemoScript.interstitialsShown);

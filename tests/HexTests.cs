@@ -27,6 +27,7 @@ public class HexTests
             for (int r = Math.Max(-4, -q - 4); r <= Math.Min(4, 4 - q); r++)
                 if (tile(q, r) >= 0)
                     p.matrix[q + 4, r + 4] = new TileData { shapeColorName = 1, bombCount = tile(q, r) };
+        GameControllerHex.gameMode = Play.Mode(mode);
         ProgressData.SaveGameProgressHex(p);
         Play.Run("tap CanvasMainMenu.ButtonPlayHex", "tap CanvasNewGame.Button" + mode);
     }
@@ -146,6 +147,11 @@ public class HexTests
         Bomb bomb = old.GetComponentInChildren<Bomb>();
         Assert.Equal(Color.red, bomb.textBombCount.color);
         Assert.True(bomb.transform.Find("BombWarning").gameObject.activeSelf);
+        Open("BombMode", 0, 4, (q, r) => r == 0 && q != 0 ? 0 : -1, new BlockOne(), new BlockOne(), new BlockOne());
+        Play.Run("drag 0 0 0");
+        Assert.Equal((0, "11"), (Filled, Points));
+        Play.Run("drag 1 0 0");
+        Assert.Equal((1, GameController.GameState.Playing), (Filled, GameControllerHex.gameState));
     }
 
     [Fact]
@@ -155,21 +161,6 @@ public class HexTests
         Play.Run("drag 0 0 0", "wait 1");
         Assert.Equal("21", Points);
         Assert.True(UnityEngine.Object.FindObjectsOfType<CanvasGameOver>().Single().isBombExplode);
-    }
-
-    [Fact]
-    public void MagicHatEarnedUsedAndBoughtInHexGame()
-    {
-        Open("Classic", 995, 0, (q, r) => r == 0 && q != 0 ? 0 : -1, new BlockOne(), new BlockI(), new BlockI());
-        D.numMagicHat = 0;
-        Play.Run("drag 0 0 0", "wait 2");
-        Assert.Equal("1", C.textNumMagicHat.text);
-        Assert.Contains("1: 0 (0,0)", Play.Run("drag 1 hat", "show"));
-        Assert.Equal("0", C.textNumMagicHat.text);
-        Assert.Single(ProgressData.GetGameProgressHex().blockList[1].points);
-        Assert.Contains("canvas CanvasBuyMagicHat", Play.Run("drag 2 hat", "show"));
-        GameObject b = (GameObject)Blocks[1];
-        Assert.Equal(b.GetComponent<BlockHex>().posInBlockList, b.transform.position);
     }
 
     [Fact]

@@ -79,7 +79,7 @@ public class MenuTests
         Assert.Equal(Rgb("#F2F2F2"), Camera.main.backgroundColor);
         Play.Start(keepData: true);
         Assert.Equal(Rgb("#F2F2F2"), Camera.main.backgroundColor);
-        Play.SaveSquareGame(0, new[] { "000000.", "000....", ".......", ".......", ".......", ".......", "......." }, "0", "1", "1");
+        Play.SaveSquareGame("DoubleCross", 0, new[] { "000000.", "000....", ".......", ".......", ".......", ".......", "......." }, "0", "1", "1");
         Play.Run("tap CanvasMainMenu.ButtonPlayDoubleCross", "drag 0 6 6");
         Assert.Equal(Rgb("#DADADA"), Cell(5, 5).GetComponent<SpriteRenderer>().color);
         SpriteRenderer dot = Fill(0, 0).GetComponentsInChildren<SpriteRenderer>().Last();

@@ -53,10 +53,16 @@ public static class Play
         return output;
     }
 
-    // Saves a square game to resume: board rows ('.' empty, a digit the tile's colour), the blocks as rows "00./.0."
+    // The mode that a new-game button ("Classic", "BombMode", "HardMode", "RotateMode") or "DoubleCross" starts.
+    public static GameController.GameMode Mode(string button) =>
+        button == "RotateMode" ? GameController.GameMode.CanRotate : Enum.Parse<GameController.GameMode>(button.Replace("Mode", ""));
+
+    // Saves a square game of that mode to resume: board rows ('.' empty, a digit the tile's colour), the blocks as rows "00./.0."
     // (a digit the colour, '/' between rows, null for an empty slot).
-    public static void SaveSquareGame(int points, string[] rows, params string[] blocks)
+    public static void SaveSquareGame(string mode, int points, string[] rows, params string[] blocks)
     {
+        GameController.gameMode = Mode(mode);
+        Board.matrixWidth = Board.matrixHeight = rows.Length;
         GameProgress1010 gameProgress = new GameProgress1010();
         gameProgress.pointsScored = points;
         gameProgress.matrix = new TileData[rows[0].Length, rows.Length];

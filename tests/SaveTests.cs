@@ -19,7 +19,7 @@ public class SaveTests
     static void Lose(string mode)
     {
         string f = "33333333";
-        Play.SaveSquareGame(0, new[] { ".3333333", f, "33.33333", f, f, f, f, f }, "0", "000/000/000", "000/000/000");
+        Play.SaveSquareGame(mode, 0, new[] { ".3333333", f, "33.33333", f, f, f, f, f }, "0", "000/000/000", "000/000/000");
         Open(mode);
         Play.Run("drag 0 0 0");
     }
@@ -31,10 +31,10 @@ public class SaveTests
     }
 
     [Fact]
-    public void GameResumesAfterHomeAndRestartApartFromHex()
+    public void GameResumesInItsOwnModeAndSizeAfterHomeAndRestart()
     {
         Play.Start();
-        Play.SaveSquareGame(7, Rows(8, "", "", "", "...2...."), "0", "0", "0");
+        Play.SaveSquareGame("BombMode", 7, Rows(8, "", "", "", "...2...."), "0", "0", "0");
         GameProgress1010 p = ProgressData.GetGameProgress1010();
         p.bombGenerateCount = 4;
         ProgressData.SaveGameProgress1010(p);
@@ -50,16 +50,32 @@ public class SaveTests
         string hex = Screen();
         Home("GameControllerHex");
         Play.Start(keepData: true);
+        Play.Run("tap CanvasMainMenu.ButtonPlayHex", "tap CanvasNewGame.ButtonBombMode");
+        Assert.Contains("TextPointsScored: 0\n", Screen());
+        Home("GameControllerHex");
         Play.Run("tap CanvasMainMenu.ButtonPlayHex", "tap CanvasNewGame.ButtonClassic");
         Assert.Equal(hex, Screen());
         Home("GameControllerHex");
-        Open("BombMode");
-        Assert.Equal(square, Screen());
+        Open("Classic", 10);
+        Play.Run("drag 0 0 0");
+        string classic = Screen();
+        Home("GameController");
+        Open("HardMode");
+        Assert.Contains("TextPointsScored: 0\n", Screen());
+        Assert.All(Fill.Cast<GameObject>(), t => Assert.Null(t));
+        Home("GameController");
+        Open("Classic", 10);
+        Assert.Equal(classic, Screen());
         Play.Run("tap GameController.PauseGame", "tap CanvasPause.RestartGame");
         Assert.Null(ProgressData.GetGameProgress1010());
         Home("GameController");
-        Play.SaveSquareGame(0, Rows(7, "00000..", "0000..."), "0", "1", "2");
+        Open("BombMode");
+        Assert.Equal(square, Screen());
+        Home("GameController");
+        Play.SaveSquareGame("DoubleCross", 0, Rows(7, "00000..", "0000..."), "0", "1", "2");
         Play.Run("tap CanvasMainMenu.ButtonPlayDoubleCross", "drag 0 6 6");
+        Home("GameController");
+        Open("Classic", 10);
         Home("GameController");
         Play.Run("tap CanvasMainMenu.ButtonPlayDoubleCross");
         Assert.Equal(10, Fill.Cast<GameObject>().Count(t => t && t.GetComponent<Tile>().myNumDots == 1));
@@ -151,15 +167,4 @@ public class SaveTests
         bad[0]++;
         back = new GameData(bad);
         Assert.Equal((0, 3, true), (back.bestScoredRotateHex, back.numMagicHat, back.isAdmobEnable));
-    }
-
-    [Fact]
-    public void SavedBoardOfOtherSizeNotRestored()
-    {
-        Play.Start();
-        Play.SaveSquareGame(7, Rows(8, "33333333"), "0", "0", "0");
-        Open("Classic", 10);
-        Assert.Equal(100, Fill.Length);
-        Assert.All(Fill.Cast<GameObject>(), t => Assert.Null(t));
-    }
-}
+    }}

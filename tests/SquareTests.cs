@@ -17,10 +17,10 @@ public class SquareTests
 
     static GameObject Block(int slot) => (GameObject)G.blockList.GetComponent<BlockList>().listBlocks[slot];
 
-    static void Save(string rows, params string[] blocks)
+    static void Save(string mode, string rows, params string[] blocks)
     {
         Play.Start();
-        Play.SaveSquareGame(50, rows.Split('/'), blocks);
+        Play.SaveSquareGame(mode, 50, rows.Split('/'), blocks);
     }
 
     static string Open(string mode) =>
@@ -53,7 +53,7 @@ public class SquareTests
     [Fact]
     public void MovePlacesTilesAndBadDropsReturnBlock()
     {
-        Save("1......./" + E.Substring(9), "000", "00/00", "0/0/0");
+        Save("Classic", "1......./" + E.Substring(9), "000", "00/00", "0/0/0");
         Open("Classic");
         string s = Play.Run("drag 0 2 3", "show");
         Assert.Equal("1......./......../......../..000.../" + E.Substring(36), Cells(s));
@@ -72,13 +72,13 @@ public class SquareTests
         int[] table = { 10, 30, 60, 100, 150 };
         for (int k = 1; k <= 5; k++)
         {
-            Save(string.Join("/", Enumerable.Range(0, 8).Select(j => j < k ? ".1111111" : "........")),
+            Save("Classic", string.Join("/", Enumerable.Range(0, 8).Select(j => j < k ? ".1111111" : "........")),
                 string.Join("/", Enumerable.Repeat("0", k)), null, null);
             Open("Classic");
             Assert.Equal(E, Cells(Play.Run("drag 0 0 0", "show")));
             Assert.Equal(50 + k + table[k - 1], G.pointsScored);
         }
-        Save("...11111/...11111/...11111/111...../111...../111...../111...../111.....", "000/000/000", null, null);
+        Save("Classic", "...11111/...11111/...11111/111...../111...../111...../111...../111.....", "000/000/000", null, null);
         Open("Classic");
         Assert.Equal(E, Cells(Play.Run("drag 0 0 0", "show")));
         Assert.Equal(50 + 9 + 210, G.pointsScored);
@@ -87,7 +87,7 @@ public class SquareTests
     [Fact]
     public void ThirdPlacementDealsThreeNewBlocks()
     {
-        Save(E, "0", "0", "0");
+        Save("Classic", E, "0", "0", "0");
         Open("Classic");
         Assert.Contains("0: -\n  1: -\n  2: 0\n", Play.Run("drag 0 0 0", "drag 1 1 0", "show"));
         string s = Play.Run("drag 2 2 0", "show");
@@ -109,7 +109,7 @@ public class SquareTests
     [Fact]
     public void HintPulsesFittingBlockUntilTouched()
     {
-        Save("....1.../....1.../....1.../....1.../....1.../....1.../....1.../....1...", "00000", "0", null);
+        Save("Classic", "....1.../....1.../....1.../....1.../....1.../....1.../....1.../....1...", "00000", "0", null);
         Open("Classic");
         Play.Run("wait 11");
         Assert.Equal(0.4f, MaxScale(0), 3);
@@ -120,7 +120,7 @@ public class SquareTests
 
     static string Over(string mode)
     {
-        Save(Iso, "0", "00", "0/0");
+        Save(mode, Iso, "0", "00", "0/0");
         Open(mode);
         return Play.Run("drag 0 0 0", "show");
     }
@@ -146,7 +146,7 @@ public class SquareTests
     [Fact]
     public void PauseBlocksTouchesThenRestartsOrGoesHome()
     {
-        Save(E, "0", "0", "0");
+        Save("Classic", E, "0", "0", "0");
         Open("Classic");
         string s = Play.Run("drag 0 0 0", "tap GameController.PauseGame", "drag 1 1 0", "show");
         Assert.Contains("canvas CanvasPause", s);
@@ -175,7 +175,7 @@ public class SquareTests
     [Fact]
     public void BombsComeEveryFifthPlacementCountDownAndExplode()
     {
-        Save("11....../" + E.Substring(9), "0", "0", "0");
+        Save("BombMode", "11....../" + E.Substring(9), "0", "0", "0");
         SetBombs(4, 0, 0, 4, 1, 0, 2);
         Open("BombMode");
         string s = Play.Run("drag 0 4 4", "show");
@@ -192,10 +192,10 @@ public class SquareTests
     }
 
     [Fact]
-    public void ClearingBombLineAddsTenPerCount()
+    public void ClearingBombLineAddsTenPerCountAndFifthOnEmptyBoardPutsNoBomb()
     {
-        Save("1111111./" + E.Substring(9), "0", "0", "0");
-        SetBombs(0, 0, 0, 5);
+        Save("BombMode", "1111111./" + E.Substring(9), "0", "0", "0");
+        SetBombs(4, 0, 0, 5);
         Open("BombMode");
         string s = Play.Run("drag 0 7 0", "show");
         Assert.Equal(E, Cells(s));
@@ -207,7 +207,7 @@ public class SquareTests
     [Fact]
     public void RotateButtonTurnsBlockThatPlacesTurned()
     {
-        Save(E, "000", "00/0.", null);
+        Save("RotateMode", E, "000", "00/0.", null);
         Open("RotateMode");
         Assert.Equal(new[] { true, true, false }, G.buttonRotates.Select(b => b.gameObject.activeSelf));
         string s = Play.Run("tap BlockList.ButtonRotate 0", "tap BlockList.ButtonRotate 1", "show");
@@ -220,7 +220,7 @@ public class SquareTests
     {
         foreach (string mode in new[] { "RotateMode", "Classic" })
         {
-            Save("...1...1/..1...1./...1...1/..1...1./...1...1/..1...1./...1...1/..1...1.", "0", "0000", null);
+            Save(mode, "...1...1/..1...1./...1...1/..1...1./...1...1/..1...1./...1...1/..1...1.", "0", "0000", null);
             Open(mode);
             Play.Run("drag 0 0 0");
             Assert.Equal(mode == "Classic", GameController.gameState == GameController.GameState.GameOver);
@@ -229,7 +229,7 @@ public class SquareTests
 
     static string DoubleCross(string rows, params string[] blocks)
     {
-        Save(rows, blocks);
+        Save("DoubleCross", rows, blocks);
         return Play.Run("tap CanvasMainMenu.ButtonPlayDoubleCross", "show");
     }
 

@@ -40,12 +40,6 @@ namespace UnityEngine
             set { angle = value.eulerAngles.z; }
         }
 
-        public Vector3 eulerAngles
-        {
-            get { return rotation.eulerAngles; }
-            set { rotation = Quaternion.Euler(value); }
-        }
-
         public void SetParent(Transform p) { SetParent(p, true); }
 
         public void SetParent(Transform p, bool worldPositionStays)
@@ -109,7 +103,6 @@ namespace UnityEngine
     {
         public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0);
         public float orthographicSize = 5;
-        public bool orthographic = true;
 
         public float aspect { get { return (float)Screen.width / Screen.height; } }
 
@@ -160,7 +153,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Collider collider;
-        public Vector3 point;
         public float distance;
     }
 
@@ -181,7 +173,6 @@ namespace UnityEngine
                     {
                         hitInfo.collider = c;
                         hitInfo.distance = distance;
-                        hitInfo.point = new Vector3(ray.origin.x, ray.origin.y, b.min.z);
                     }
                 }
             }
@@ -241,28 +232,19 @@ namespace UnityEngine
 
     public class AudioSource : Behaviour
     {
-        public AudioClip clip;
-        public float volume = 1;
         public bool playOnAwake = true;
 
-        public void Play() { }
         public void PlayOneShot(AudioClip clip, float volumeScale = 1) { }
     }
 
     public class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
-
-        public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
+        public void Play() { }
     }
 
     public class Animator : Behaviour
     {
-        Dictionary<string, bool> bools = new Dictionary<string, bool>();
-
-        public void SetBool(string name, bool value) { bools[name] = value; }
-        public bool GetBool(string name) { return bools.ContainsKey(name) && bools[name]; }
+        public void SetBool(string name, bool value) { }
     }
 
     public class Canvas : Behaviour

@@ -177,24 +177,7 @@ namespace UnityEngine
             return c;
         }
 
-        public void StopAllCoroutines()
-        {
-            foreach (Coroutine c in PlayerLoop.coroutines.Where(c => c.owner == this && c.invoke == null))
-            {
-                c.done = true;
-            }
-        }
-
         public void Invoke(string methodName, float time) { new Coroutine(this, methodName, time); }
-        public void CancelInvoke() { CancelInvoke(null); }
-
-        public void CancelInvoke(string methodName)
-        {
-            foreach (Coroutine c in PlayerLoop.coroutines.Where(c => c.owner == this && c.invoke != null))
-            {
-                c.done |= methodName == null || c.invoke == methodName;
-            }
-        }
     }
 
     public sealed class Coroutine

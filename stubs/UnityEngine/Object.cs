@@ -31,10 +31,8 @@ namespace UnityEngine
         public override int GetHashCode() { return base.GetHashCode(); }
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
-        public static Object Instantiate(Object original) { return Clone(original, null); }
-        public static Object Instantiate(Object original, Transform parent) { return Clone(original, parent); }
-        public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null); }
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Clone(original, parent); }
+        public static Object Instantiate(Object original) { return Clone(original); }
+        public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original); }
 
         public static void Destroy(Object obj)
         {
@@ -65,22 +63,14 @@ namespace UnityEngine
 
         public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
 
-        static Object Clone(Object original, Transform parent)
+        static Object Clone(Object original)
         {
             GameObject source = original as GameObject ?? ((Component)original).gameObject;
             Dictionary<Object, Object> map = new Dictionary<Object, Object>();
             GameObject copy = CloneTree(source, map);
             copy.name = source.name + "(Clone)";
-            Transform t = copy.transform;
-            if ((object)parent != null)
-            {
-                t.SetParent(parent, false);
-            }
-            else
-            {
-                t.localPosition = source.transform.position;
-                t.localRotation = source.transform.rotation;
-            }
+            copy.transform.localPosition = source.transform.position;
+            copy.transform.localRotation = source.transform.rotation;
             foreach (KeyValuePair<Object, Object> pair in map)
             {
                 if (pair.Key is Component)
@@ -150,10 +140,6 @@ namespace UnityEngine
                 Object mapped;
                 return map.TryGetValue(o, out mapped) ? mapped : o;
             }
-            if (value is Events.UnityEvent)
-            {
-                return ((Events.UnityEvent)value).Copy(target => Map(target, map));
-            }
             Array array = value as Array;
             if (array != null)
             {
@@ -171,25 +157,7 @@ namespace UnityEngine
                 }
                 return copy;
             }
-            if (!(value is IList || value is IDictionary) || value.GetType().GetConstructor(Type.EmptyTypes) == null)
-            {
-                return value;
-            }
-            if (value is IList)
-            {
-                IList list = (IList)Activator.CreateInstance(value.GetType());
-                foreach (object item in (IList)value)
-                {
-                    list.Add(Map(item, map));
-                }
-                return list;
-            }
-            IDictionary dict = (IDictionary)Activator.CreateInstance(value.GetType());
-            foreach (DictionaryEntry e in (IDictionary)value)
-            {
-                dict[Map(e.Key, map)] = Map(e.Value, map);
-            }
-            return dict;
+            return value;
         }
 
         internal static void DestroyNow(Object obj)

@@ -212,11 +212,6 @@ namespace UnityEngine.SceneManagement
         }
 
         public string name { get { return sceneName; } }
-
-        public GameObject[] GetRootGameObjects()
-        {
-            return PlayerLoop.objects.Where(go => (object)go.transform.parent == null && go.InScene && !go.kept).ToArray();
-        }
     }
 
     public static class SceneManager

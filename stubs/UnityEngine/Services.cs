@@ -10,7 +10,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) { Console.Error.WriteLine(message); }
-        public static void LogWarning(object message) { Console.Error.WriteLine("Warning: " + message); }
         public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
     }
 
@@ -88,12 +87,6 @@ namespace UnityEngine
         static void Set(string key, string value)
         {
             Prefs[key] = value;
-            Save();
-        }
-
-        public static void DeleteKey(string key)
-        {
-            Prefs.Remove(key);
             Save();
         }
 

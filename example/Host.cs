@@ -339,12 +339,8 @@ public static class Host
         {
             return "no active " + names[0] + "\n";
         }
-        MethodInfo method = null;
-        for (Type t = type; method == null && t != null; t = t.BaseType)
-        {
-            method = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly)
-                .FirstOrDefault(m => m.Name == names[1] && m.Name != "BuyMagicHat" && m.GetParameters().Length == (arg == null ? 0 : 1));
-        }
+        MethodInfo method = type.GetMethods(BindingFlags.Instance | BindingFlags.Public)
+            .FirstOrDefault(m => m.Name == names[1] && m.Name != "BuyMagicHat" && m.GetParameters().Length == (arg == null ? 0 : 1));
         if (method == null)
         {
             return "no method " + target + "\n";

@@ -106,11 +106,6 @@ public static class ThemeModeController
 
     public static GameObject GetTileObject(GameObject tile, int shapeIndex)
     {
-        if (currentSkin == null)
-        {
-            InitCurrentSkin();
-        }
-
         SpriteRenderer spriteRenderer = tile.GetComponent<SpriteRenderer>();
         spriteRenderer.sprite = currentSkin.GetBlockSprite();
         spriteRenderer.color = tileColors[shapeIndex % tileColors.Length];
@@ -120,11 +115,6 @@ public static class ThemeModeController
 
     public static GameObject GetTileBgrObject(GameObject tile)
     {
-        if (currentSkin == null)
-        {
-            InitCurrentSkin();
-        }
-
         SpriteRenderer spriteRenderer = tile.GetComponent<SpriteRenderer>();
         spriteRenderer.sprite = currentSkin.GetBgrSprite();
         spriteRenderer.color = currentSkin.GetBgrColor();

@@ -9,6 +9,7 @@ public class Board : MonoBehaviour
 	public GameObject[,]		matrixFill;
 	public static int matrixWidth = 10;
 	public static int matrixHeight = 10;
+	static int matrixWidthBeforeDoubleCross = 10;
 
 	public	float	boardWidth;
 	public	float	boardHeight;
@@ -48,10 +49,19 @@ public class Board : MonoBehaviour
 		audioSourceFill2.playOnAwake = false;
 	}
 
+	void OnDestroy()
+	{
+		if (gameMode == GameController.GameMode.DoubleCross)
+		{
+			Board.matrixWidth = Board.matrixHeight = matrixWidthBeforeDoubleCross;
+		}
+	}
+
 	public void InitBoard(float expectedBoardHeight, TileData[,] initMatrix)
 	{
 		if (GameController.gameMode == GameController.GameMode.DoubleCross)
 		{
+			matrixWidthBeforeDoubleCross = Board.matrixWidth;
 			Board.matrixWidth = Board.matrixHeight = 7;
 		}
 		else
@@ -613,6 +623,12 @@ public class Board : MonoBehaviour
 				GameObject tileObj = matrixFill[j, blockColumn];
 				int deltai = -1;
 
+				// already counted with its row
+				if (System.Array.IndexOf(filledRows, j) >= 0)
+				{
+					continue;
+				}
+
 				if (j >= i)
 				{
 					deltai = j - i;
@@ -672,6 +688,9 @@ public class Board : MonoBehaviour
 		{
 			return;
 		}
+
+		// leaving the board: out of its Double Cross group
+		tileFill.tag = "Untagged";
 			
 		Hashtable hash = new Hashtable();
 		hash.Add("i", i);

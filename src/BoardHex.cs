@@ -465,6 +465,8 @@ public class BoardHex : MonoBehaviour
 							hashParams.Add("Tile", destroyedTile);
 
 							TileHex tileHex = destroyedTile.GetComponent<TileHex>();
+							if (tileHex.isRemoved)
+								continue;
 							point += tileHex.bombCount;
                             tileHex.SetRemoved();
 
@@ -528,6 +530,8 @@ public class BoardHex : MonoBehaviour
 							hashParams.Add("Tile", destroyedTile);
 
 							TileHex tileHex = destroyedTile.GetComponent<TileHex>();
+							if (tileHex.isRemoved)
+								continue;
 							point += tileHex.bombCount;
                             tileHex.SetRemoved();
 
@@ -590,6 +594,8 @@ public class BoardHex : MonoBehaviour
 							hashParams.Add("Tile", destroyedTile);
 
 							TileHex tileHex = destroyedTile.GetComponent<TileHex>();
+							if (tileHex.isRemoved)
+								continue;
 							point += tileHex.bombCount;
                             tileHex.SetRemoved();
 

@@ -53,7 +53,10 @@ public class CanvasMainMenu : CanvasGame
 
         try
         {
-            FirebaseAnalytics.LogEvent(VersionConfig.PREFIX + "home_click_play_1010_" + Board.matrixWidth);
+            if (!isHex)
+            {
+                FirebaseAnalytics.LogEvent(VersionConfig.PREFIX + "home_click_play_1010_" + Board.matrixWidth);
+            }
         }
         catch (System.Exception e)
         {

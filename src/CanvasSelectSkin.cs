@@ -7,6 +7,7 @@ public class CanvasSelectSkin : MonoBehaviour
 {
     public Button[] buttons;
     public GameObject mainPanel;
+    private bool isStarted = false;
     // Use this for initialization
     void Start()
     {
@@ -25,6 +26,7 @@ public class CanvasSelectSkin : MonoBehaviour
         }
         GameData gameData = GameData.GetSharedGamedata();
         ButtonSelect(ThemeModeController.CurrentSkinIndex());
+        isStarted = true;
     }
 
     // Update is called once per frame
@@ -53,7 +55,10 @@ public class CanvasSelectSkin : MonoBehaviour
         }
 
         ThemeModeController.UpdateToSkinIndex(index);
-        FirebaseAnalytics.LogEvent(VersionConfig.PREFIX + "settings_click_change_skin_" + index);
+        if (isStarted)
+        {
+            FirebaseAnalytics.LogEvent(VersionConfig.PREFIX + "settings_click_change_skin_" + index);
+        }
     }
 
     public void ButtonBack()

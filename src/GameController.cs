@@ -299,7 +299,7 @@ public class GameController : MonoBehaviour
 
     public void PauseGame()
     {
-        if (gameObjectToDrag != null)
+        if (gameObjectToDrag != null || gameState != GameState.Playing)
         {
             return;
         }
@@ -442,7 +442,7 @@ public class GameController : MonoBehaviour
             return;
         }
 
-        if (isRunningEffect || isRunningAddMagicHatEffect)
+        if ((isRunningEffect || isRunningAddMagicHatEffect) && !draggingMode)
         {
             return;
         }
@@ -567,9 +567,19 @@ public class GameController : MonoBehaviour
 
                     break;
 
+                case TouchPhase.Canceled:
+                    if (gameObjectToDrag && gameObjectToDrag.GetComponent<Block>())
+                    {
+                        gameObjectToDrag.transform.position = localPosOriginal;
+                        canFill = false;
+                    }
+                    goto case TouchPhase.Ended;
+
                 case TouchPhase.Ended:
                     if (gameObjectToDrag && gameObjectToDrag.GetComponent<Block>())
                     {
+                        // it may have grown back from the hat since the last move
+                        canFill = canFill && boardMono.CheckBlockIsValid(gameObjectToDrag, true);
 
                         if (magicHat)
                         {
@@ -600,6 +610,7 @@ public class GameController : MonoBehaviour
                                 }
                                 else
                                 {
+                                    gameObjectToDrag.GetComponent<Block>().SetChildNormalState();
                                     gameObjectToDrag.transform.localScale = localScaleOriginal;
                                     iTween.MoveTo(gameObjectToDrag, localPosOriginal, 0.2f);
 
@@ -718,6 +729,7 @@ public class GameController : MonoBehaviour
                 if (newNumHatAdd > 0 && newNumHatAdd > currentNumHatAdded)
                 {
                     currentNumHatAdded = newNumHatAdd;
+                    gameData.numMagicHat++;
                     Invoke("RunAnimationAddMagicHat", 0.5f);
                 }
 
@@ -837,7 +849,6 @@ public class GameController : MonoBehaviour
 
         Destroy(panelNumHatAdd);
 
-        gameData.numMagicHat++;
         UpdateNumMagicHatText();
 
         particleMagicHatApply.GetComponent<ParticleSystem>().Play();
@@ -865,10 +876,13 @@ public class GameController : MonoBehaviour
         {
             if(draggingMode && gameObjectToDrag) {
                 iTween.Stop(gameObjectToDrag);
+                gameObjectToDrag.GetComponent<Block>().SetChildNormalState();
                 gameObjectToDrag.transform.localScale = localScaleOriginal;
                 gameObjectToDrag.transform.position = localPosOriginal;
 
                 draggingMode = false;
+                gameObjectToDrag = null;
+                canFill = false;
             }
         }
     }

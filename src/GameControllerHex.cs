@@ -219,7 +219,7 @@ public class GameControllerHex : MonoBehaviour
 
     public void PauseGame()
     {
-        if (gameObjectToDrag != null)
+        if (gameObjectToDrag != null || gameState != GameController.GameState.Playing)
         {
             return;
         }
@@ -332,7 +332,7 @@ public class GameControllerHex : MonoBehaviour
             return;
         }
 
-        if (isRunningAddMagicHatEffect)
+        if (isRunningAddMagicHatEffect && !draggingMode)
         {
             return;
         }
@@ -413,6 +413,15 @@ public class GameControllerHex : MonoBehaviour
                     }
 
                     break;
+
+                case TouchPhase.Canceled:
+                    if (draggingMode)
+                    {
+                        gameObjectToDrag.transform.position = localPosOriginal;
+                        canFill = false;
+                        isMoved = true;
+                    }
+                    goto case TouchPhase.Ended;
 
                 case TouchPhase.Ended:
                     if (draggingMode)
@@ -522,6 +531,7 @@ public class GameControllerHex : MonoBehaviour
                 if (newNumHatAdd > 0 && newNumHatAdd > currentNumHatAdded)
                 {
                     currentNumHatAdded = newNumHatAdd;
+                    gameData.numMagicHat++;
                     Invoke("RunAnimationAddMagicHat", 0.5f);
                 }
             }
@@ -585,7 +595,6 @@ public class GameControllerHex : MonoBehaviour
 
         Destroy(panelNumHatAdd);
 
-        gameData.numMagicHat++;
         UpdateNumMagicHatText();
 
         particleMagicHatApply.GetComponent<ParticleSystem>().Play();

@@ -248,7 +248,7 @@ public static class SaveLoad
             }
             catch
             {
-                gameData = new GameData();
+                gameData = null;
             }
             finally
             {

@@ -9,7 +9,7 @@ public class TileHex : MonoBehaviour
 
     public int bombCount;
 
-    bool isRemoved;
+    public bool isRemoved;
     Text textBomb;
     GameObject bombObject;
 

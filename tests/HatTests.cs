@@ -81,7 +81,7 @@ public class HatTests
             Open(game);
             Play.Run(IsHex ? "drag 0 4 0" : "drag 0 7 0");
             Assert.NotNull(GameObject.Find("PanelNumHatAdd(Clone)"));
-            Assert.Equal("3", Hats);
+            Assert.Equal(("3", 4), (Hats, D.numMagicHat));
             Play.Run("wait 2", "drag 1 0 3");
             Assert.Null(GameObject.Find("PanelNumHatAdd(Clone)"));
             Assert.Equal("4", Hats);

@@ -161,6 +161,7 @@ public class HexTests
         Play.Run("drag 0 0 0", "wait 1");
         Assert.Equal("21", Points);
         Assert.True(UnityEngine.Object.FindObjectsOfType<CanvasGameOver>().Single().isBombExplode);
+        Assert.DoesNotContain("CanvasPause", Play.Run("tap GameControllerHex.PauseGame", "show"));
     }
 
     [Fact]

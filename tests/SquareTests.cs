@@ -64,6 +64,26 @@ public class SquareTests
         Assert.Contains("TextPointsScored: 53\n", s);
         Assert.Contains("1: 00/00\n  2: 0/0/0\n", s);
         Assert.Equal(Block(2).GetComponent<Block>().posInBlockList, Block(2).transform.position);
+
+        // let go out of the hat while it grows back over a filled cell: returned, the cell kept
+        string board = E.Substring(0, 54) + "...1..../........";
+        Save("Classic", board, "0000", "0", "0");
+        Open("Classic");
+        Vector3 start = Block(0).transform.position;
+        Touch(TouchPhase.Began, start);
+        Vector3 hat = G.hatBounds.GetComponent<BoxCollider2D>().bounds.center - Block(0).transform.position;
+        for (int k = 0; k < 8; k++)
+        {
+            Touch(TouchPhase.Moved, start + hat);
+        }
+        Vector3 cell = B.matrix[4, 6].transform.position - new Vector3(0.3f * Board.tileWidth, 0);
+        Vector3 drop = start + hat + cell - (Vector3)Block(0).GetComponent<Block>().getTopLeftTileRect().center;
+        Touch(TouchPhase.Moved, drop);
+        Play.Run("wait 0.5");
+        Touch(TouchPhase.Ended, drop);
+        s = Show();
+        Assert.Equal(board, Cells(s));
+        Assert.Contains("0: 0000\n", s);
     }
 
     [Fact]
@@ -189,6 +209,7 @@ public class SquareTests
         Assert.True(over.isBombExplode);
         Assert.Equal("bomb_exploded", over.mainImage.sprite.name);
         Assert.DoesNotContain("CanvasBomb", Show());
+        Assert.DoesNotContain("CanvasPause", Play.Run("tap GameController.PauseGame", "show"));
     }
 
     [Fact]
@@ -261,6 +282,8 @@ public class SquareTests
         string s = Play.Run("tap CanvasMainMenu.ButtonPlayDoubleCross", "show");
         Assert.Equal(".../.../.../.../.../.../...".Replace("...", "......."), Cells(s));
         Assert.All(Enumerable.Range(0, 3), i => Assert.InRange(Block(i).GetComponent<Block>().shapeIndex, 0, 2));
+        Play.Run("tap GameController.PauseGame", "tap CanvasPause.BackToHome", "tap CanvasMainMenu.ButtonPlay1010", "tap CanvasNewGame.ButtonClassic");
+        Assert.Equal(10, B.matrixFill.GetLength(0));
     }
 
     [Fact]
@@ -281,5 +304,9 @@ public class SquareTests
         Assert.Equal(1, B.matrixFill[0, 0].GetComponent<Tile>().myNumDots);
         Assert.True(B.matrixFill[0, 0].transform.GetChild(0).GetChild(0).gameObject.activeSelf);
         Assert.Equal(0, B.matrixFill[6, 0].GetComponent<Tile>().myNumDots);
+        // cleared tiles leave their group: three left, no dots
+        DoubleCross("000000./......./0....../......./0.0..../......./.......", "0", "0", "1");
+        Play.Run("drag 0 6 0");
+        Assert.Equal(0, B.matrixFill[0, 2].GetComponent<Tile>().myNumDots);
     }
 }

@@ -23,7 +23,7 @@ public class BlockHex : MonoBehaviour
 
         foreach (Hex hex in info.points)
         {
-            GameObject tile = Instantiate(board.tilePrefab) as GameObject;
+            GameObject tile = Instantiate(board.tilePrefab);
             tile.transform.SetParent(transform);
             tile.transform.localScale = Vector3.one * BoardHex.tileScale;
             tile.GetComponent<SpriteRenderer>().sortingOrder = 1;

@@ -94,7 +94,7 @@ public class Board : MonoBehaviour
 			for (int i = 0; i < matrixWidth; i++)
 			{
 				Vector3 spawnPos = new Vector3(xPos + tileWidth/2, yPos - tileHeight/2);
-				GameObject titleBgrObj = (GameObject)Instantiate(tilePrefab);
+				GameObject titleBgrObj = Instantiate(tilePrefab);
 				SpriteRenderer spriteRenderer = titleBgrObj.GetComponent<SpriteRenderer>();
 				titleBgrObj.name = "Tile Bgr " + i + " - " + j;
 				spriteRenderer.sortingLayerName = "Board";
@@ -110,7 +110,7 @@ public class Board : MonoBehaviour
 					TileData tiledata = initMatrix[i, j];
 					if (tiledata != null)
 					{
-						titleBgrObj = (GameObject) Instantiate(tilePrefab);
+						titleBgrObj = Instantiate(tilePrefab);
 						spriteRenderer = titleBgrObj.GetComponent<SpriteRenderer>();
 						titleBgrObj.name = "Tile Fill " + i + " - " + j;
 						titleBgrObj.tag = "Tile" + tiledata.shapeColorName;
@@ -1032,9 +1032,8 @@ public class Board : MonoBehaviour
 	
 	public void ClearHighlightedTiles()
 	{
-		foreach (GameObject highlightedTileBgr in highlightedTiles)
+		foreach (GameObject tileBgr in highlightedTiles)
 		{
-			GameObject tileBgr = (GameObject)highlightedTileBgr;
 			ThemeModeController.GetTileBgrObject(tileBgr);
 		}
 		
@@ -1079,7 +1078,7 @@ public class Board : MonoBehaviour
 			{
 				if (listLineVerFlag[i] == null)
 				{
-					GameObject obj = (GameObject)Instantiate(lineVerPrefab);
+					GameObject obj = Instantiate(lineVerPrefab);
 
 					if (ThemeModeController.IsDayMode())
 					{
@@ -1128,7 +1127,7 @@ public class Board : MonoBehaviour
 			{
 				if (listLineHozFlag[i] == null)
 				{
-					GameObject obj = (GameObject)Instantiate(lineHozPrefab);
+					GameObject obj = Instantiate(lineHozPrefab);
 
 					if (ThemeModeController.IsDayMode())
 					{

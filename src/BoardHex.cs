@@ -69,7 +69,7 @@ public class BoardHex : MonoBehaviour
 				int s = -q - r;
 				Hex hex = new Hex (q, r, s);
                 Vector3 pos = Layout.HexToPixel (hexLayout, hex);
-                GameObject tile = Instantiate(tilePrefab) as GameObject;
+                GameObject tile = Instantiate(tilePrefab);
                 tile.transform.SetParent(transform);
                 tile.transform.localPosition = pos;
                 tile.name = "Tile Bgr " + hex.q + "\t" + hex.r + "\t" + hex.s;
@@ -85,7 +85,7 @@ public class BoardHex : MonoBehaviour
                     TileData tileData = Utilities.GetHexMatrixValue(initMatrix, N, hex);
                     if (tileData != null)
                     {
-						tile = Instantiate(tilePrefab) as GameObject;
+						tile = Instantiate(tilePrefab);
                         ThemeModeController.GetTileObject(tile, tileData.shapeColorName);
                         tile.transform.SetParent(transform);
                         tile.transform.localPosition = pos;

@@ -785,7 +785,7 @@ public class GameController : MonoBehaviour
                 GameObject[] totalTilesOnGroup = GameObject.FindGameObjectsWithTag("Tile" + k);
                 if (totalTilesOnGroup.Length >= 10)
                 {
-                    int numDots = (int)totalTilesOnGroup.Length / 10;
+                    int numDots = totalTilesOnGroup.Length / 10;
 
                     foreach (GameObject tileObj in totalTilesOnGroup)
                     {

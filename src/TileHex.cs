@@ -36,7 +36,7 @@ public class TileHex : MonoBehaviour
         isHaveBomb = true;
         bombCount = bombCountVal;
         GetComponent<SpriteRenderer>().enabled = false;
-        bombObject = Instantiate(GameControllerHex.sharedGameController.bombPrefab) as GameObject;
+        bombObject = Instantiate(GameControllerHex.sharedGameController.bombPrefab);
         bombObject.transform.parent = this.transform;
         bombObject.transform.localScale = Vector3.one;
         bombObject.transform.localPosition = new Vector3(0, 0);

@@ -296,13 +296,7 @@ public class Board : MonoBehaviour
 					
 					if (pieceTileIndex != 0)
 					{
-						int boardTileStartI = (int)topLeftIndex.x;
-						int boardTileStartJ = (int) topLeftIndex.y;
-						
-						int _boardTileStartI = boardTileStartI + i;
-						int _boardTileStartJ = boardTileStartJ + j;
-						
-						if (!CheckTileIsEmpty(_boardTileStartI, _boardTileStartJ))
+						if (!CheckTileIsEmpty((int)topLeftIndex.x + i, (int)topLeftIndex.y + j))
 						{
 							isReadyToFill = false;
 							break;
@@ -364,13 +358,7 @@ public class Board : MonoBehaviour
 					
 					if (pieceObj)
 					{
-						int boardTileStartI = (int)topLeftIndex.x;
-						int boardTileStartJ = (int) topLeftIndex.y;
-						
-						int _boardTileStartI = boardTileStartI + i;
-						int _boardTileStartJ = boardTileStartJ + j;
-						
-						if (!CheckTileIsEmpty(_boardTileStartI, _boardTileStartJ))
+						if (!CheckTileIsEmpty((int)topLeftIndex.x + i, (int)topLeftIndex.y + j))
 						{
 							isValid = false;
 							break;
@@ -402,13 +390,7 @@ public class Board : MonoBehaviour
 				
 				if (tile)
 				{
-					int boardTileStartI = (int) topLeftIndex.x;
-					int boardTileStartJ = (int) topLeftIndex.y;
-					
-					int _boardTileStartI = boardTileStartI + i;
-					int _boardTileStartJ = boardTileStartJ + j;
-					
-					SetTileSelected(tile, _boardTileStartI, _boardTileStartJ);
+					SetTileSelected(tile, (int)topLeftIndex.x + i, (int)topLeftIndex.y + j);
 					
 					tile.tag = "Tile" + blockScript.shapeIndex;
 				}
@@ -842,9 +824,7 @@ public class Board : MonoBehaviour
 			
 			for (int j = 0; j < matrixFill.GetLength(0); j++)
 			{
-				int tmp_i = j;
-
-				if (CheckTileIsEmpty(tmp_i, tmp_j))
+				if (CheckTileIsEmpty(j, tmp_j))
 				{
 					isEmptyColumn = false;
 					break;

@@ -691,14 +691,13 @@ public class BoardHex : MonoBehaviour
 			}
 
 			// Play fill line
-			int num = numLines;
-			if (num == 0) {
+			if (numLines == 0) {
 				return;
 			}
 
 			AudioClip[] collapseSound1 = null;
 			AudioClip[] collapseSound2 = null;
-			switch (num) {				
+			switch (numLines) {				
 			case 0:
 				break;
 			case 1:
@@ -763,10 +762,8 @@ public class BoardHex : MonoBehaviour
 
     public void ClearHighlightedTiles()
     {
-        foreach (GameObject obj in highlightedTiles)
+        foreach (GameObject tileBoardBgr in highlightedTiles)
         {
-			GameObject tileBoardBgr = obj;
-
 			ThemeModeController.GetTileBgrObject(tileBoardBgr);
 
 		} 

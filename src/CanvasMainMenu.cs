@@ -46,7 +46,6 @@ public class CanvasMainMenu : CanvasGame
 
     public void ButtonPlay(bool isHex)
     {
-        string path = Application.persistentDataPath;
         GameObject prefab = Resources.Load("Prefab/CanvasNewGame") as GameObject;
         GameObject prefabInstance = Instantiate(prefab);
         prefabInstance.GetComponent<CanvasNewGame>().isHex = isHex;
@@ -60,8 +59,7 @@ public class CanvasMainMenu : CanvasGame
         }
         catch (System.Exception e)
         {
-            string message = e.Message;
-            Debug.Log(message);
+            Debug.Log(e.Message);
         }
     }
     public void ButtonLeader()

@@ -24,7 +24,6 @@ public class CanvasSelectSkin : MonoBehaviour
             imgBlock.color = BlockRandomData.getSharedInstance().shapeColors[i];
             i++;
         }
-        GameData gameData = GameData.GetSharedGamedata();
         ButtonSelect(ThemeModeController.CurrentSkinIndex());
         isStarted = true;
     }

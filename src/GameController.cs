@@ -825,11 +825,7 @@ public class GameController : MonoBehaviour
 
         panelNumHatAdd.transform.localScale = Vector3.one;
 
-        Rect rectPointsScored = textPointsScored.GetComponent<RectTransform>().rect;
-
-        Vector3 pos = Vector3.zero;
-
-        panelNumHatAdd.transform.position = pos;
+        panelNumHatAdd.transform.position = Vector3.zero;
         panelNumHatAdd.transform.localScale = Vector3.zero;
 
         iTween.ScaleTo(panelNumHatAdd.gameObject, iTween.Hash("scale", Vector3.one, "time", 1f, "easeType", iTween.EaseType.easeOutElastic));

@@ -701,7 +701,7 @@ public class Board : MonoBehaviour
 
 		for (int i = 0; i < blockScript.matrix.GetLength(0); i++)
 		{
-			bool isEmptyRow = true;
+			bool isFilledRow = true;
 			
 			//rowIndex
 			int tmp_i = (int)topLeftIndex.x + i;
@@ -717,13 +717,13 @@ public class Board : MonoBehaviour
 					}
 					else
 					{
-						isEmptyRow = false;
+						isFilledRow = false;
 						break;
 					}
 				}
 			}
 
-			if (isEmptyRow)
+			if (isFilledRow)
 			{
 				indexList.Add(tmp_i);
 			}
@@ -743,7 +743,7 @@ public class Board : MonoBehaviour
 		
 		for (int i = 0; i < blockScript.matrix.GetLength(1); i++)
 		{
-			bool isEmptyColumn = true;
+			bool isFilledColumn = true;
 			
 			//columnIndex
 			int tmp_j = (int)topLeftIndex.y + i;
@@ -758,13 +758,13 @@ public class Board : MonoBehaviour
 					{}
 					else
 					{
-						isEmptyColumn = false;
+						isFilledColumn = false;
 						break;
 					}
 				}
 			}
 			
-			if (isEmptyColumn)
+			if (isFilledColumn)
 			{
 				indexList.Add(tmp_j);
 			}
@@ -783,7 +783,7 @@ public class Board : MonoBehaviour
 
 		for (int i = 0; i < blockScript.matrix.GetLength(0); i++)
 		{
-			bool isEmptyRow = true;
+			bool isFilledRow = true;
 			
 			//rowIndex
 			int tmp_i = (int)topLeftIndex.x + i;
@@ -792,12 +792,12 @@ public class Board : MonoBehaviour
 			{
 				if (CheckTileIsEmpty (tmp_i, j))
 				{
-					isEmptyRow = false;
+					isFilledRow = false;
 					break;
 				}
 			}
 
-			if (isEmptyRow)
+			if (isFilledRow)
 			{
 				indexList.Add(tmp_i);
 			}
@@ -817,7 +817,7 @@ public class Board : MonoBehaviour
 		
 		for (int i = 0; i < blockScript.matrix.GetLength(1); i++)
 		{
-			bool isEmptyColumn = true;
+			bool isFilledColumn = true;
 			
 			//columnIndex
 			int tmp_j = (int)topLeftIndex.y + i;
@@ -826,12 +826,12 @@ public class Board : MonoBehaviour
 			{
 				if (CheckTileIsEmpty(j, tmp_j))
 				{
-					isEmptyColumn = false;
+					isFilledColumn = false;
 					break;
 				}
 			}
 			
-			if (isEmptyColumn)
+			if (isFilledColumn)
 			{
 				indexList.Add(tmp_j);
 			}

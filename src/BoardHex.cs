@@ -394,9 +394,9 @@ public class BoardHex : MonoBehaviour
 	{
 		BlockHex blockObj = block.GetComponent<BlockHex>();
 
-        int score, point;
+        int score, bombCount;
 		score = 0;
-		point = 0;
+		bombCount = 0;
         numLines = 0;
 		isHaveBomb = false;
 
@@ -415,12 +415,12 @@ public class BoardHex : MonoBehaviour
 		foreach (Hex blockPoint in blockObj.blockInfo.points)
 		{
 			Hex hexInBoard = Hex.Add(hexInBoardCenter, blockPoint);
-            bool emptyX, emptyY, emptyZ;
+            bool filledX, filledY, filledZ;
             bool haveTile;
 
-            emptyX = true;
-            emptyY = true;
-            emptyZ = true;
+            filledX = true;
+            filledY = true;
+            filledZ = true;
 			haveTile = false;
 
             ArrayList removedTilesX = new ArrayList();
@@ -442,12 +442,12 @@ public class BoardHex : MonoBehaviour
 					if (tileBoard) {				
 						removedTilesX.Add (hex);
 					} else {
-						emptyX = false;
+						filledX = false;
 						break;
 					}
 				}
 
-				if (emptyX && haveTile)
+				if (filledX && haveTile)
 				{
 					removedLineX.Add (x);
                     ++numLines;
@@ -467,7 +467,7 @@ public class BoardHex : MonoBehaviour
 							TileHex tileHex = destroyedTile.GetComponent<TileHex>();
 							if (tileHex.isRemoved)
 								continue;
-							point += tileHex.bombCount;
+							bombCount += tileHex.bombCount;
                             tileHex.SetRemoved();
 
 							if (tileHex.isHaveBomb)
@@ -507,12 +507,12 @@ public class BoardHex : MonoBehaviour
 					if (tileBoard) {				
 						removedTilesY.Add (hex);
 					} else {
-						emptyY = false;
+						filledY = false;
 						break;
 					}
 				}
 
-				if (emptyY && haveTile)
+				if (filledY && haveTile)
 				{
 					removedLineY.Add (r);
                     ++numLines;
@@ -532,7 +532,7 @@ public class BoardHex : MonoBehaviour
 							TileHex tileHex = destroyedTile.GetComponent<TileHex>();
 							if (tileHex.isRemoved)
 								continue;
-							point += tileHex.bombCount;
+							bombCount += tileHex.bombCount;
                             tileHex.SetRemoved();
 
 							if (tileHex.isHaveBomb)
@@ -571,12 +571,12 @@ public class BoardHex : MonoBehaviour
 					if (tileBoard) {				
 						removedTilesZ.Add (hex);
 					} else {
-						emptyZ = false;
+						filledZ = false;
 						break;
 					}
 				}
 
-				if (emptyZ && haveTile)
+				if (filledZ && haveTile)
 				{
 					removedLineZ.Add (s);
                     ++numLines;
@@ -596,7 +596,7 @@ public class BoardHex : MonoBehaviour
 							TileHex tileHex = destroyedTile.GetComponent<TileHex>();
 							if (tileHex.isRemoved)
 								continue;
-							point += tileHex.bombCount;
+							bombCount += tileHex.bombCount;
                             tileHex.SetRemoved();
 
 							if (tileHex.isHaveBomb)
@@ -672,7 +672,7 @@ public class BoardHex : MonoBehaviour
                 break;
         }
 
-        score += point * 10;
+        score += bombCount * 10;
 		
 		PlayFillLineSoundWithNumLines ();
 
@@ -743,7 +743,7 @@ public class BoardHex : MonoBehaviour
             GameObject tileBoardBgr = Utilities.GetHexMatrixValue(hexMatrix, N, hexInBoard);
             if (tileBoardBgr)
             {
-                SpriteRenderer tileHex = tileBoardBgr.GetComponent<SpriteRenderer>();
+                SpriteRenderer tileBgrSpriteRenderer = tileBoardBgr.GetComponent<SpriteRenderer>();
 
                 GameObject blockTile = Utilities.GetHexMatrixValue(blockObj.hexMatrix, blockObj.blockInfo.N, blockHex);
                 SpriteRenderer sr = blockTile.GetComponent<SpriteRenderer>();
@@ -752,8 +752,8 @@ public class BoardHex : MonoBehaviour
                     maskColor = Utilities.getLighterColor(sr.color);
                     setColor = true;
 				}
-				tileHex.color = maskColor;
-                tileHex.sprite = sr.sprite;
+				tileBgrSpriteRenderer.color = maskColor;
+                tileBgrSpriteRenderer.sprite = sr.sprite;
 
                 highlightedTiles.Add(tileBoardBgr);
             } 

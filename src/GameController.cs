@@ -405,9 +405,9 @@ public class GameController : MonoBehaviour
 
         canvasGameOver = Instantiate(canvasGameOverPrefab);
 
-        var canvasG0 = canvasGameOver.GetComponent<CanvasGameOver>();
+        var canvasGameOverScript = canvasGameOver.GetComponent<CanvasGameOver>();
 
-        canvasG0.isBombExplode = gameMode == GameMode.Bomb && bombExploded;
+        canvasGameOverScript.isBombExplode = gameMode == GameMode.Bomb && bombExploded;
 
         GPG_CloudSaveSystem.Instance.SaveToCloud();
 
@@ -698,9 +698,9 @@ public class GameController : MonoBehaviour
 
     private void SelectDragBlock()
     {
-        int pointNoUI = 0;
+        int clearedPoints = 0;
 
-        int pointChange = boardMono.SetSelectedBlock(selectedBlock, out pointNoUI);
+        int pointChange = boardMono.SetSelectedBlock(selectedBlock, out clearedPoints);
 
         if (pointChange > 0)
         {
@@ -742,7 +742,7 @@ public class GameController : MonoBehaviour
 
             blockList.GetComponent<BlockList>().RemoveBlock(selectedBlock);
 
-            if (pointNoUI > 0)
+            if (clearedPoints > 0)
             {
                 Invoke("HideAllCanClearHighlights", Board.waitTime - 0.3f);
             }

@@ -302,9 +302,9 @@ public class GameControllerHex : MonoBehaviour
 
         canvasGameOver = Instantiate(canvasGameOverPrefab);
 
-        var canvasG0 = canvasGameOver.GetComponent<CanvasGameOver>();
+        var canvasGameOverScript = canvasGameOver.GetComponent<CanvasGameOver>();
 
-        canvasG0.isBombExplode = gameMode == GameController.GameMode.Bomb && bombExploded;
+        canvasGameOverScript.isBombExplode = gameMode == GameController.GameMode.Bomb && bombExploded;
 
         GPG_CloudSaveSystem.Instance.SaveToCloud();
 
